@@ -38,7 +38,7 @@ public class ExploderZombie : Zombie
 		// stops coroutines started by string.
 		StartCoroutine (new Func<IEnumerator> (ExploderChargeStart).Method.Name);
 		GameSceneSound.Instance.PlaySound (EGameSceneSound.ExploderWalk, true);
-		yield return StartCoroutine (new Func<IEnumerator> (base.ZombieRoadMoveCoroutine).Method.Name);
+		yield return StartCoroutine (base.ZombieRoadMoveCoroutine ());
 		GameSceneSound.Instance.StopSound (EGameSceneSound.ExploderWalk);
 
 	}

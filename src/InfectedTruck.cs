@@ -223,6 +223,14 @@ public class InfectedTruck : Zombie
         StartCoroutine(checkTruckKillFunc.Method.Name);
     }
 
+    private IEnumerator CheckTruckKillCoroutine()
+    {
+        SceneSingleton<ZombieManager>.Instance.KillZombie(this);
+        animator.Play("Death");
+        yield return new WaitForSeconds(deadWaitSecond);
+        GameObjectPool.Destroy(gameObject);
+    }
+
 
     public void CheckTowerInRadius()
     {

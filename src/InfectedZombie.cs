@@ -467,6 +467,13 @@ public class InfectedZombie : Zombie
         SceneSingleton<CameraEffectController>.Instance.Shake(70f);
     }
 
+    public override void OnKill()
+    {
+        base.OnKill();
+        Dead();
+        WaitNDestroyDumpSmoke();
+    }
+
     /// <summary>
     /// Stops movement and a pending wall hit so a killed truck deals no further damage.
     /// </summary>
