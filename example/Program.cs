@@ -16,6 +16,9 @@ public static class Program
             case "Story":
                 StoryScene.Run();
                 return 0;
+            case "Lobby":
+                LobbyScene.Run();
+                return 0;
             default:
                 Console.WriteLine("usage: dotnet run --project example -- <Story|Game|Lobby|Collection>");
                 return 1;
