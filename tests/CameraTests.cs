@@ -11,7 +11,7 @@ public class CameraTests : GameTest
         foreach (KeyCode k in keys) Host.SetKey(k, false);
     }
 
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f);
+    static void Near(Vector3 e, Vector3 a) => Assert.True(Vector3.Distance(e, a) < 1e-3f);
 
     [Fact]
     public void MovieCameraKeysPanFollowAndZoomAndShakeDies()

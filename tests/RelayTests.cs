@@ -8,14 +8,14 @@ public class RelayTests : GameTest, IZombieAnimationEvent
     readonly List<string> calls = new();
     Zombie zombie;
 
-    public void Attack() => calls.Add("Attack " + game.wallHp);
-    public void AddAnimationEffect() => calls.Add("Dust " + Spawned("footDust").Length);
-    public void DeadAnimationEnded() => calls.Add("Dead " + zombie.gameObject.activeSelf);
+    void IZombieAnimationEvent.Attack() => calls.Add("Attack " + game.wallHp);
+    void IZombieAnimationEvent.AddAnimationEffect() => calls.Add("Dust " + Spawned("footDust").Length);
+    void IZombieAnimationEvent.DeadAnimationEnded() => calls.Add("Dead " + zombie.gameObject.activeSelf);
 
-    Transform[] Spawned(string effect)
+    Transform[] Spawned(string e)
     {
         Transform p = effects.effectParent.transform;
-        return Enumerable.Range(0, p.childCount).Select(p.GetChild).Where(t => t.name == effect + "EffectPrefab(Clone)").ToArray();
+        return Enumerable.Range(0, p.childCount).Select(p.GetChild).Where(t => t.name == e + "EffectPrefab(Clone)").ToArray();
     }
 
     [Fact]
