@@ -16,6 +16,7 @@ public static class Program
             case "Story":
                 StoryScene.Run();
                 return 0;
+            case "Game": GameScene.Run(); return 0;
             default:
                 Console.WriteLine("usage: dotnet run --project example -- <Story|Game|Lobby|Collection>");
                 return 1;
