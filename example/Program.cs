@@ -22,6 +22,9 @@ public static class Program
             case "Lobby":
                 LobbyScene.Run();
                 return 0;
+            case "Game":
+                GameScene.Run();
+                return 0;
             default:
                 Console.WriteLine("usage: dotnet run --project example -- <Story|Game|Lobby|Collection>");
                 return 1;
