@@ -59,10 +59,10 @@ public static class CollectionScene
         return Make(name, parent).AddComponent<T>();
     }
 
-    static GameObject Sample<T>(GameObject parent) where T : Component
+    static GameObject Sample<T>(GameObject parent) where T : CollectionObject
     {
         GameObject go = Make("Sample", parent, false);
-        dynamic entry = go.AddComponent<T>();
+        T entry = go.AddComponent<T>();
         entry.nameLabel = Add<UILabel>("NameLabel", go);
         entry.newMark = Make("NewMark", go);
         return go;

@@ -1,16 +1,10 @@
-using UnityEngine;
-
 /// <summary>
 /// One entry of the collection popup's zombie tab.
 /// </summary>
-public class ZombieCollectionObject : MonoBehaviour
+public class ZombieCollectionObject : CollectionObject
 {
-    public UILabel nameLabel;
-    public GameObject newMark;
-
     public void SetZombieData(ZombieCollectionData data)
     {
-        nameLabel.text = data.name;
-        newMark.SetActive(data.isNew);
+        Show(data.name, data.isNew);
     }
 }

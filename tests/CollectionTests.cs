@@ -30,10 +30,10 @@ public class CollectionTests : GameTest
         Host.Step(0.01f);
     }
 
-    static GameObject Sample<T>(GameObject parent) where T : Component
+    static GameObject Sample<T>(GameObject parent) where T : CollectionObject
     {
         var go = Make("Entry", parent, false);
-        dynamic entry = go.AddComponent<T>();
+        T entry = go.AddComponent<T>();
         entry.nameLabel = Add<UILabel>("Name", go);
         entry.newMark = Make("New", go);
         return go;
@@ -41,10 +41,10 @@ public class CollectionTests : GameTest
 
     void AssertTab(bool tower, Transform g, IEnumerable<dynamic> list)
     {
-        var entries = Enumerable.Range(0, g.childCount).Select(i => (dynamic)g.GetChild(i).GetComponent<MonoBehaviour>());
-        Assert.Equal(list.Select(d => (string)d.name), entries.Select(e => (string)e.nameLabel.text));
-        Assert.Equal(new[] { true, false, true }, entries.Select(e => (bool)e.newMark.activeSelf));
-        Assert.Equal(new[] { 0f, 200f, 400f }, entries.Select(e => (float)e.transform.localPosition.x));
+        var entries = Enumerable.Range(0, g.childCount).Select(i => g.GetChild(i).GetComponent<CollectionObject>());
+        Assert.Equal(list.Select(d => (string)d.name), entries.Select(e => e.nameLabel.text));
+        Assert.Equal(new[] { true, false, true }, entries.Select(e => e.newMark.activeSelf));
+        Assert.Equal(new[] { 0f, 200f, 400f }, entries.Select(e => e.transform.localPosition.x));
         Assert.All(list, d => Assert.False(d.isNew));
         var on = ("2048_ui_icon_collection_tab01", new Color(185 / 255f, 177 / 255f, 164 / 255f), true);
         var off = ("2048_ui_icon_collection_tab02", new Color(136 / 255f, 130 / 255f, 124 / 255f), false);
