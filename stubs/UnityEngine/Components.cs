@@ -71,8 +71,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { parameters[name] = value; }
 
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out float v) ? v : 0f; }
-
         // Unity goes back to the default state when the object is switched off.
         internal override void Deactivated() { CurrentState = null; }
 
