@@ -86,6 +86,7 @@ public class ExploderZombie : Zombie
 		status = EZombieStatus.Killed;
 		// Halts the road movement by name, so the zombie stays in place at the end of the charge.
 		StopCoroutine (new Func<IEnumerator> (ZombieRoadMoveCoroutine).Method.Name);
+		StopCoroutine (moveWorldFunc.Method.Name);
 	}
 
 	public void CheckTowerInRadius()
@@ -138,6 +139,7 @@ public class ExploderZombie : Zombie
 		GameSceneSound.Instance.PlaySound (EGameSceneSound.ZombieDead);
 		// Stopping the charge means a zombie killed first never reaches the explosion stage.
 		StopCoroutine (new Func<IEnumerator> (ExploderChargeStart).Method.Name);
+		StopCoroutine (moveWorldFunc.Method.Name);
 		StartCoroutine (new Func<IEnumerator> (ExploderDeathRoutine).Method.Name);
 		animator.Play ("Death");
 		isDeath = true;

@@ -219,6 +219,7 @@ public class InfectedTruck : Zombie
         StopCoroutine(firstThrowDamageFunc.Method.Name);
         System.Func<IEnumerator> zombieRoadMoveFunc = ZombieRoadMoveCoroutine;
         StopCoroutine(zombieRoadMoveFunc.Method.Name);
+        StopCoroutine(moveWorldFunc.Method.Name);
         System.Func<IEnumerator> checkTruckKillFunc = CheckTruckKillCoroutine;
         StartCoroutine(checkTruckKillFunc.Method.Name);
     }

@@ -420,6 +420,7 @@ public class InfectedZombie : Zombie
         // Stopping the movement coroutines ends the path walk, leaving the exploder where it died.
         StopCoroutine(moveFunc.Method.Name);
         StopCoroutine(moveWayFunc.Method.Name);
+        StopCoroutine(moveWorldFunc.Method.Name);
     }
 
     public void CheckTowerInRadius()
@@ -484,6 +485,7 @@ public class InfectedZombie : Zombie
         Func<IEnumerator> throwDamageCoroutine = ThrowDamageToWall;
         StopCoroutine(moveFunc.Method.Name);
         StopCoroutine(moveWayFunc.Method.Name);
+        StopCoroutine(moveWorldFunc.Method.Name);
         StopCoroutine(throwDamageCoroutine.Method.Name);
     }
 }

@@ -150,6 +150,7 @@ public class Zombie : TransformBehaviour, IZombieAnimationEvent
     {
         Func<IEnumerator> moveCoroutine = ZombieRoadMoveCoroutine;
         StopCoroutine(moveCoroutine.Method.Name);
+        StopCoroutine(moveWorldFunc.Method.Name);
         animator.Play("Death");
         SceneSingleton<ZombieManager>.Instance.KillZombie(this);
     }

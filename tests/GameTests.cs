@@ -68,7 +68,7 @@ public abstract class ZombieTest : GameTest
         Assert.NotEqual(Vector3.zero, cameraEffect.transform.position);
     }
 
-    /// <summary>Tiles near z 6, where an exploder of speed 1 killed at 5 s stops.</summary>
+    /// <summary>Tiles near z 5, where an exploder of speed 1 stops at the end of its 5 s charge.</summary>
     protected Tile[] Board()
     {
         Wave("walk", Z(0), Z(2), Z(6), Z(20));
@@ -86,10 +86,10 @@ public abstract class ZombieTest : GameTest
         Assert.Equal(Vector3.one * 2f, exploder.transform.localScale);
         Assert.Equal(("Death", Killed), (exploder.animator.CurrentState, exploder.status));
         Host.Run(1.85f);
-        Assert.Equal(6f, exploder.transform.position.z);
+        Assert.Equal(5f, exploder.transform.position.z, 1);
         Assert.Equal(new[] { 8, 2, -4, 5, 0 }, Values(board));
         Host.Run(0.2f);
-        Assert.Equal(new[] { -8, -2, -4, 5, 0 }, Values(board));
+        Assert.Equal(new[] { -8, 2, -4, 5, 0 }, Values(board));
         Assert.Single(Shown(effects.exploderExplosionEffectPrefab));
         Assert.NotEqual(Vector3.zero, cameraEffect.transform.position);
         Assert.False(exploder.gameObject.activeSelf);
@@ -163,14 +163,16 @@ public class GameTests : ZombieTest
         Wave("truck", Z(0), Z(10), Z(20));
         GameObject prefab = ZombiePrefab<InfectedZombie>();
         var driving = DumpTruck(prefab);
+        Zombie walker = Spawn<Zombie>(ZombiePrefab<Zombie>(), Data(5));
+        walker.MoveIn();
         Host.Run(1f);
-        Zombie walker = Spawn<Zombie>(ZombiePrefab<Zombie>(), Data(), Z(6, 1));
         AttackTruck attack = AttackTruckAt(Z(6));
         Host.Run(0.05f);
         attack.enabled = false;
         Assert.Equal((Killed, Killed), (driving.status, walker.status));
+        var at = (driving.transform.position.z, walker.transform.position.z);
         Host.Run(4f);
-        Assert.Equal(10f, driving.transform.position.z);
+        Assert.Equal(at, (driving.transform.position.z, walker.transform.position.z));
         Assert.Equal(1000, game.wallHp);
 
         var arrived = DumpTruck(prefab);

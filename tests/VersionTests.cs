@@ -27,8 +27,9 @@ public class VersionTests : ZombieTest
         early.MoveIn();
         Host.Run(1f);
         early.Kill();
+        float z = early.transform.position.z;
         Host.Run(3.9f);
-        Assert.Equal((10f, "Death", 1), (early.transform.position.z, early.animator.CurrentState, zombies.killCount));
+        Assert.Equal((z, "Death", 1), (early.transform.position.z, early.animator.CurrentState, zombies.killCount));
         Host.Run(0.2f);
         Assert.False(early.gameObject.activeSelf);
         Assert.Equal(1000, game.wallHp);
@@ -95,6 +96,7 @@ public class VersionTests : ZombieTest
         Assert.InRange(exploder.transform.localScale.x, 0.81f, 1.2f);
         Host.Run(0.6f);
         Assert.Equal(0.8f, exploder.transform.localScale.x, 3);
+        Assert.Equal(4f, exploder.transform.position.z, 1);
         Host.Run(0.1f);
         GameObject splat = Shown(effects.exploderGroundBloodEffectPrefab)[0];
         Assert.False(exploder.gameObject.activeSelf);
