@@ -484,6 +484,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 		go.transform.parent = effectParent.transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.position = pos;
+		go.transform.rotation = Quaternion.identity;
 		go.transform.Rotate(new Vector3(-90f, 0f, 0f));
 
 		// The ParticleSystem is forced to loop, so this smoke keeps emitting until the caller

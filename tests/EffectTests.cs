@@ -140,7 +140,10 @@ public class EffectTests : GameTest
         Near(P + Vector3.up * 0.031f, ring.position);
         var main = effects.infectedDumpTruckSmokeEffectPrefab.GetComponent<ParticleSystem>().main;
         main.loop = false;
-        Assert.True(effects.InfectedDumpTruckSmokeEffect(P).GetComponent<ParticleSystem>().main.loop);
+        GameObject smoke = effects.InfectedDumpTruckSmokeEffect(P);
+        Assert.True(smoke.GetComponent<ParticleSystem>().main.loop);
+        for (int i = 0; i < 2; i++) { GameObjectPool.Destroy(smoke); Assert.Same(smoke, effects.InfectedDumpTruckSmokeEffect(P)); }
+        Near(Vector3.up, smoke.transform.forward);
     }
 
     [Fact]
