@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays tweens of its transform as coroutines started by method name, so a caller can stop one by the
-/// same name. Tweens advance by deltaTime times TimeScale and end exactly at their end value.
+/// same name. Tweens advance by deltaTime times TimeScale and end where their curve ends.
 /// </summary>
 public class TransformBehaviour : MonoBehaviour
 {
@@ -54,7 +54,7 @@ public class TransformBehaviour : MonoBehaviour
             timeStack += Time.deltaTime * TimeScale;
             if (timeStack >= data.time)
             {
-                apply(data.end);
+                apply(lerp(data.start, data.end, data.curve.Evaluate(1f)));
                 yield break;
             }
             apply(lerp(data.start, data.end, data.curve.Evaluate(timeStack / data.time)));

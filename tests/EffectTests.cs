@@ -198,6 +198,12 @@ public class EffectTests : GameTest
             Cycles(scales, 1.2f, 1.2225f, 1.225f, 4f);
             Assert.True(moves.Where(v => v.magnitude > 19.999f).Distinct().Count() > 2);
         }
+        go.SetActive(false);
+        water.curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+        go.SetActive(true);
+        var drift = new List<float>();
+        for (int f = 0; f < 600; f++, Host.Step(1f / 60f)) drift.Add(go.transform.localPosition.magnitude);
+        Assert.All(drift.Skip(1).Zip(drift), d => Assert.InRange(d.First - d.Second, -1f, 1f));
     }
 
     // Cycles restart at start, peak in lo..hi, min..min + 2 s apart.
