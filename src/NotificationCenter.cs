@@ -54,7 +54,7 @@ public class NotificationCenter : SceneSingleton<NotificationCenter>
         {
             foreach (Observer observer in list.ToArray())
             {
-                if (observer.sender == null || observer.sender == notification.sender)
+                if (ReferenceEquals(observer.sender, null) || ReferenceEquals(observer.sender, notification.sender))
                 {
                     observer.handler(notification);
                 }

@@ -77,9 +77,13 @@ public class RelayTests : GameTest, IZombieAnimationEvent
         center.RemoveObserver(any);
         var last = Notification.Instantiate("M", a);
         center.PostNotification(last);
-        Assert.Equal(new[] { "any MTrue", "any MAFalse", "a A", "any MBFalse", "a A" }, calls);
         Assert.Same(last, Notification.Instantiate());
         Assert.True(last.message == null && last.sender == null && last.userInfo.Count == 0);
+        Object.Destroy(a);
+        Host.Step(0.01f);
+        center.PostNotification("M");
+        center.PostNotification(Notification.Instantiate("M", b));
+        Assert.Equal(new[] { "any MTrue", "any MAFalse", "a A", "any MBFalse", "a A" }, calls);
         Assert.Equal(1, info["k"]);
     }
 }
