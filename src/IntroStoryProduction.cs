@@ -85,7 +85,7 @@ public class IntroStoryProduction : MonoBehaviour
     {
         for (int i = 0; i < moveObject.Count; i++)
         {
-            moveObject[i].transform.Translate(new Vector3(0, 0, -mapMoveSpeed));
+            moveObject[i].transform.Translate(new Vector3(0, 0, -mapMoveSpeed), Space.World);
             if (moveObject[i].transform.position.z < ObjectDeadZone)
             {
                 // Only x and rotation are reshuffled here and z is left past the cutoff, so the

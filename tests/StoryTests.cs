@@ -86,5 +86,8 @@ public class StoryTests : SceneTest
             }
             Assert.True(Time.time < 10f);
         }
+        Vector3[] at = on.Select(p => p.transform.position - new Vector3(0f, 0f, 0.5f)).ToArray();
+        Host.Run(1f, 0.1f);
+        for (int i = 0; i < 3; i++) Assert.True(Vector3.Distance(at[i], on[i].transform.position) < 1e-3f);
     }
 }

@@ -357,6 +357,8 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
     }
 
+    public enum Space { World, Self }
+
     public class Transform : Component
     {
         internal Transform parentTransform;
@@ -434,7 +436,9 @@ namespace UnityEngine
         }
 
         /// <summary>Moves in this transform's own space.</summary>
-        public void Translate(Vector3 translation) { position += rotation * translation; }
+        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+
+        public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : rotation * translation; }
 
         public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers); }
     }
