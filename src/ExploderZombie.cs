@@ -87,6 +87,7 @@ public class ExploderZombie : Zombie
 		// Halts the road movement by name, so the zombie stays in place at the end of the charge.
 		StopCoroutine (new Func<IEnumerator> (ZombieRoadMoveCoroutine).Method.Name);
 		StopCoroutine (moveWorldFunc.Method.Name);
+		GameSceneSound.Instance.StopSound (EGameSceneSound.ExploderWalk);
 	}
 
 	public void CheckTowerInRadius()
@@ -140,6 +141,8 @@ public class ExploderZombie : Zombie
 		// Stopping the charge means a zombie killed first never reaches the explosion stage.
 		StopCoroutine (new Func<IEnumerator> (ExploderChargeStart).Method.Name);
 		StopCoroutine (moveWorldFunc.Method.Name);
+		GameSceneSound.Instance.StopSound (EGameSceneSound.ExploderWalk);
+		GameSceneSound.Instance.StopSound (EGameSceneSound.ExploderCharging);
 		StartCoroutine (new Func<IEnumerator> (ExploderDeathRoutine).Method.Name);
 		animator.Play ("Death");
 		isDeath = true;

@@ -220,6 +220,8 @@ public class InfectedTruck : Zombie
         System.Func<IEnumerator> zombieRoadMoveFunc = ZombieRoadMoveCoroutine;
         StopCoroutine(zombieRoadMoveFunc.Method.Name);
         StopCoroutine(moveWorldFunc.Method.Name);
+        SetParticleEmittion(false);
+        GameSceneSound.Instance.StopSound(EGameSceneSound.TruckRush);
         System.Func<IEnumerator> checkTruckKillFunc = CheckTruckKillCoroutine;
         StartCoroutine(checkTruckKillFunc.Method.Name);
     }

@@ -421,6 +421,7 @@ public class InfectedZombie : Zombie
         StopCoroutine(moveFunc.Method.Name);
         StopCoroutine(moveWayFunc.Method.Name);
         StopCoroutine(moveWorldFunc.Method.Name);
+        GameSceneSound.Instance.StopSound(EGameSceneSound.ExploderWalk);
     }
 
     public void CheckTowerInRadius()
@@ -476,7 +477,8 @@ public class InfectedZombie : Zombie
     }
 
     /// <summary>
-    /// Stops movement and a pending wall hit so a killed truck deals no further damage.
+    /// Stops movement, its looped sound and exhaust, and a pending wall hit so a killed truck deals
+    /// no further damage.
     /// </summary>
     public void Dead()
     {
@@ -487,5 +489,10 @@ public class InfectedZombie : Zombie
         StopCoroutine(moveWayFunc.Method.Name);
         StopCoroutine(moveWorldFunc.Method.Name);
         StopCoroutine(throwDamageCoroutine.Method.Name);
+        if (isTruck)
+        {
+            SetParticleEmittion(false);
+        }
+        GameSceneSound.Instance.StopSound(isTruck ? EGameSceneSound.TruckRush : EGameSceneSound.ExploderWalk);
     }
 }

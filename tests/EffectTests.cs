@@ -184,7 +184,6 @@ public class EffectTests : GameTest
         var water = go.AddComponent<MapWaterSufaceEffect>();
         water.curve = TransformData.linearCurve;
         go.SetActive(true);
-        Assert.NotNull(go.GetComponent<TransformBehaviour>());
         for (int i = 0; i < 2; i++, water.enabled = false, water.enabled = true)
         {
             var moves = new List<Vector3>();

@@ -30,7 +30,7 @@ public abstract class GameTest : SceneTest
         blocks.board = Make("Board", root).transform;
         blocks.blockPrefab = Prefab("Block", typeof(Block));
         sound = root.AddComponent<GameSceneSound>();
-        sound.oneShotSource = root.AddComponent<AudioSource>();
+        sound.oneShotSource = Add<AudioSource>("OneShot", root);
         sound.clips = Enum.GetNames(typeof(EGameSceneSound)).Select(n => new AudioClip(n)).ToArray();
         cameraEffect = Add<CameraEffectController>("Camera", root);
         cameraEffect.gameObject.AddComponent<Camera>();
@@ -87,4 +87,7 @@ public abstract class GameTest : SceneTest
     {
         return sound.oneShotSource.oneShots.Count(c => c.name == s.ToString());
     }
+
+    /// <summary>The first looped sound is on.</summary>
+    protected bool Looping => sound.GetComponent<AudioSource>().isPlaying;
 }

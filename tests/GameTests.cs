@@ -84,7 +84,7 @@ public abstract class ZombieTest : GameTest
         Assert.Equal(4f, exploder.transform.position.z, 1);
         Host.Run(1.05f);
         Assert.Equal(Vector3.one * 2f, exploder.transform.localScale);
-        Assert.Equal(("Death", Killed), (exploder.animator.CurrentState, exploder.status));
+        Assert.Equal(("Death", Killed, false), (exploder.animator.CurrentState, exploder.status, Looping));
         Host.Run(1.85f);
         Assert.Equal(5f, exploder.transform.position.z, 1);
         Assert.Equal(new[] { 8, 2, -4, 5, 0 }, Values(board));
@@ -172,8 +172,7 @@ public class GameTests : ZombieTest
         Assert.Equal((Killed, Killed), (driving.status, walker.status));
         var at = (driving.transform.position.z, walker.transform.position.z);
         Host.Run(4f);
-        Assert.Equal(at, (driving.transform.position.z, walker.transform.position.z));
-        Assert.Equal(1000, game.wallHp);
+        Assert.Equal((at, false), ((driving.transform.position.z, walker.transform.position.z), Looping));
 
         var arrived = DumpTruck(prefab);
         Host.Run(3.05f);

@@ -45,7 +45,6 @@ public class StoryTests : SceneTest
         Host.Run(1.2f);
         Assert.Equal("Test", SceneManager.GetActiveScene().name);
         Host.Run(0.2f);
-        Assert.Contains("editor / Load next Scene", Host.Log);
         Assert.Equal(1, Host.Log.Count(l => l == "editor / Load next Scene"));
         Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         Assert.Equal("Map", LoadingSceneManager.nextSceneName);

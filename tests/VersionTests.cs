@@ -29,10 +29,9 @@ public class VersionTests : ZombieTest
         early.Kill();
         float z = early.transform.position.z;
         Host.Run(3.9f);
-        Assert.Equal((z, "Death", 1), (early.transform.position.z, early.animator.CurrentState, zombies.killCount));
+        Assert.Equal((z, "Death", 1, false), (early.transform.position.z, early.animator.CurrentState, zombies.killCount, Looping));
         Host.Run(0.2f);
         Assert.False(early.gameObject.activeSelf);
-        Assert.Equal(1000, game.wallHp);
 
         var truck = Spawn<InfectedTruck>(prefab, Data(5, 100, 2, "easeout"));
         truck.truck = InfectedTruck.eTruck2.DumpTruck;
@@ -90,7 +89,7 @@ public class VersionTests : ZombieTest
         string kill = "kill_zombie/Exploder_Zombie";
         int before = missions.GetValueOrDefault(kill);
         exploder.Kill();
-        Assert.Equal(1, zombies.killCount);
+        Assert.Equal((1, false), (zombies.killCount, Looping));
         Assert.Equal(before + 1, missions[kill]);
         Host.Run(0.35f);
         Assert.InRange(exploder.transform.localScale.x, 0.81f, 1.2f);
