@@ -24,6 +24,8 @@ public class Npc : TransformBehaviour {
 		StopCoroutine(new System.Func<object, IEnumerator>(StartMoveAnimation).Method.Name);
 		StopCoroutine(new System.Func<IEnumerator>(StartLookAroundAnimation).Method.Name);
 		StopCoroutine(new System.Func<IEnumerator>(StartIdleAnimation).Method.Name);
+		StopCoroutine(new System.Func<object, IEnumerator>(StartNpcOutsideMoveAnimation).Method.Name);
+		StopCoroutine(moveWorldFunc.Method.Name);
 		// Only the stored coord changes here; the transform is not moved.
 		coord = new Vector2 (col, row ) ;
 	}
@@ -78,9 +80,9 @@ public class Npc : TransformBehaviour {
 			animator.Play("Walk");
 		}
 		GameObject targetRoadPoint = NpcManager.Instance.GetRoadPointObject(targetRoadPointCoord);
-		// Only logs; the null object is still dereferenced a few lines below.
 		if(targetRoadPoint == null){
 			Debug.LogError("targetRoadPoint is null coord -> "+targetRoadPointCoord);
+			yield break;
 		}
 		float speed = 3.0f;
 		// Duration uses grid distance between coords, not world distance; two cells away means 6

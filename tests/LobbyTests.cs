@@ -22,10 +22,6 @@ public class LobbyTests : SceneTest
         npc.animator = npc.gameObject.AddComponent<Animator>();
         foreach (var s in new[] { "Walk", "LookAround", "Idle" }) npc.animator.AddStateBehaviour<Enter>(s);
         Enter.Log.Clear();
-        npc.SetCoord(2, 1);
-        Assert.Equal(new Vector2(2, 1), npc.Coord);
-        Assert.Equal(Enter.last, npc.transform.position);
-
         Host.Step(1f / 60f);
         npc.PlayAnimation();
         Host.Run(40f);
@@ -44,6 +40,11 @@ public class LobbyTests : SceneTest
                 Assert.True(Vector3.Distance(d.normalized, log[i].forward) < 1e-3f);
             }
         }
+        while (log[^1].state != "Walk") Host.Step(.01f);
+        var at = (npc.transform.position, log.Count);
+        npc.SetCoord(2, 1);
+        Host.Run(1f);
+        Assert.Equal((at, new Vector2(2, 1)), ((npc.transform.position, log.Count), npc.Coord));
     }
 
     [Fact]
