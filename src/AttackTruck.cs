@@ -27,6 +27,7 @@ public class AttackTruck : MonoBehaviour
     void OnDisable()
     {
         enableAnimation = false;
+        StopAllCoroutines();
     }
 
     public IEnumerator ShotBulletCoroutine()

@@ -28,6 +28,7 @@ public class ExploderZombie : Zombie
 		base.OnDisable ();
 		if (radiusEffect != null)
 			GameObjectPool.Destroy (radiusEffect);
+		radiusEffect = null;
 	}
 
 

@@ -114,6 +114,7 @@ public class InfectedZombie : Zombie
         {
             GameObjectPool.Destroy(fireEffect);
         }
+        fireEffect = null;
     }
 
     public void WaitNDestroyDumpSmoke()
@@ -146,7 +147,7 @@ public class InfectedZombie : Zombie
         Action destroyFunc = DestroyDumpSmoke;
         // Waits 2 seconds after looping stops so the smoke already emitted can fade before being
         // returned to the pool.
-        Invoke(destroyFunc.Method.Name, second + 2f);
+        Invoke(destroyFunc.Method.Name, 2f);
     }
 
     public void SetData(ZombieData data)
@@ -351,6 +352,7 @@ public class InfectedZombie : Zombie
             {
                 GameObjectPool.Destroy(fireEffect);
             }
+            fireEffect = null;
         }
         GameSceneSound.Instance.PlaySound(EGameSceneSound.TruckExplosion);
         // The second hit and shake come after returning the truck to the pool; the coroutine keeps

@@ -88,8 +88,9 @@ public class IntroStoryProduction : MonoBehaviour
             moveObject[i].transform.Translate(new Vector3(0, 0, -mapMoveSpeed), Space.World);
             if (moveObject[i].transform.position.z < ObjectDeadZone)
             {
-                // Only x and rotation are reshuffled here and z is left past the cutoff, so the
-                // object is picked again every frame after this.
+                // Loops back to the road's respawn z, as the road pieces do, with a new x and turn.
+                Vector3 p = moveObject[i].transform.position;
+                moveObject[i].transform.position = new Vector3(p.x, p.y, roadSpon.z);
                 RandomPosNRotate(moveObject[i]);
             }
         }
