@@ -301,7 +301,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 		if(fireLightShortEffectPrefab == null)
 			return;
 		
-		GameObject go = GameObjectPool.Instantiate(fireLightShortEffectPrefab.gameObject);
+		GameObject go = GameObjectPool.Instantiate(fireLightShortEffectPrefab);
 		go.transform.parent = effectParent.transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.position = position;
@@ -312,7 +312,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 		if(fireLightEffectPrefab == null)
 			return;
 		
-		GameObject go = GameObjectPool.Instantiate(fireLightEffectPrefab.gameObject);
+		GameObject go = GameObjectPool.Instantiate(fireLightEffectPrefab);
 		go.transform.parent = effectParent.transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.position = position;
@@ -372,7 +372,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 
 	public void ZombieSlowEffect(Zombie zombie)
 	{
-		System.Func<object, IEnumerator> coroutine = ZombieShowEffectCoroutine;
+		System.Func<object, IEnumerator> coroutine = ZombieSlowEffectCoroutine;
 		StartCoroutine(coroutine.Method.Name, zombie);
 	}
 
@@ -549,7 +549,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 	/// One trail follows one slowed zombie. The set makes repeat calls for a zombie that already
 	/// has a live trail exit at once, so a zombie never gets two trails.
 	/// </summary>
-	IEnumerator ZombieShowEffectCoroutine(object obj)
+	IEnumerator ZombieSlowEffectCoroutine(object obj)
 	{
 		Zombie zombie = (Zombie)obj;
 		if(zombie == null)

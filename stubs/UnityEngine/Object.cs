@@ -121,8 +121,6 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)components[0]; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeSelf { get { return selfActive; } }
 
         public bool activeInHierarchy
