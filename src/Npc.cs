@@ -30,16 +30,16 @@ public class Npc : TransformBehaviour {
 		coord = new Vector2 (col, row ) ;
 	}
 		
-	//nomal Action 
+	//normal Action 
 	public void PlayAnimation() {
 		// Integer Range excludes the max, so 0..2 picks one of the three actions evenly.
 		action = (ENpcAction)UnityEngine.Random.Range(0,3);
 			
 		// Wander offset on x and z, up to 0.15 units from the current position.
-		float onPointerRange = 0.15f;
+		float wanderRange = 0.15f;
 		if(action == ENpcAction.Move) {
-				float x = UnityEngine.Random.Range(-onPointerRange, onPointerRange);
-				float z = UnityEngine.Random.Range(-onPointerRange, onPointerRange);
+				float x = UnityEngine.Random.Range(-wanderRange, wanderRange);
+				float z = UnityEngine.Random.Range(-wanderRange, wanderRange);
 				Vector3 randomPos = this.gameObject.transform.position+new Vector3(x, 0, z);
 				// Each action coroutine calls PlayAnimation again at its end, which keeps the NPC
 				// choosing actions forever.
@@ -57,15 +57,14 @@ public class Npc : TransformBehaviour {
 		if (animator != null) {
 			animator.Play("Walk");
 		}
-		float speed = 3.0f;
+		float secondsPerUnit = 3.0f;
         float distance = Vector3.Distance(targetPosition, this.gameObject.transform.position);
 		
 		Vector3 delta = targetPosition - this.gameObject.transform.position;
 		this.gameObject.transform.forward = delta.normalized;
 		
-		// Duration grows with distance at 3 seconds per unit, so "speed" is really time per unit;
-		// 0.1 units takes 0.3 s.
-		float time = speed * distance;
+		// Duration grows with distance at 3 seconds per unit; 0.1 units takes 0.3 s.
+		float time = secondsPerUnit * distance;
 		TransformData<Vector3> transformData = TransformData<Vector3>.Init(gameObject.transform.position, targetPosition, time, TransformMethod.Linear);
 		PlayAnimation<Vector3>(moveWorldFunc, transformData);
 		yield return new WaitForSeconds(time);
@@ -84,7 +83,7 @@ public class Npc : TransformBehaviour {
 			Debug.LogError("targetRoadPoint is null coord -> "+targetRoadPointCoord);
 			yield break;
 		}
-		float speed = 3.0f;
+		float secondsPerUnit = 3.0f;
 		// Duration uses grid distance between coords, not world distance; two cells away means 6
 		// s.
 		float distance = Vector2.Distance(targetRoadPointCoord, this.coord);
@@ -92,7 +91,7 @@ public class Npc : TransformBehaviour {
 		Vector3 delta = targetRoadPoint.transform.position - this.transform.position;
 		this.gameObject.transform.forward = delta.normalized;
 		
-		float time = speed * distance;
+		float time = secondsPerUnit * distance;
 		TransformData<Vector3> transformData = TransformData<Vector3>.Init(gameObject.transform.position, targetRoadPoint.transform.position, time, TransformMethod.Linear);
 		PlayAnimation<Vector3>(moveWorldFunc, transformData);
 		yield return new WaitForSeconds(time);
