@@ -54,7 +54,7 @@ public static class GameScene
         truckPrefab.trails = new List<TrailRenderer>();
         InfectedZombie exploderPrefab = ZombiePrefab<InfectedZombie>("InfectedZombieExploder", "CheckTowerInRadius");
         InfectedTruck dumpPrefab = ZombiePrefab<InfectedTruck>("InfectedTruck", null);
-        dumpPrefab.truck = InfectedTruck.eTruck2.DumpTruck;
+        dumpPrefab.truck = InfectedTruck.eTruck.DumpTruck;
         truckPrefab.particles = Exhaust(truckPrefab);
         dumpPrefab.particles = Exhaust(dumpPrefab);
         ExploderZombie ezPrefab = Program.Make("ExploderZombie", null, false).AddComponent<ExploderZombie>();

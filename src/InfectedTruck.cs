@@ -15,10 +15,10 @@ public class InfectedTruck : Zombie
     public Vector3 lastDeltaPosition;
     public bool canRotate = true;
     public float tRotationScale = 0.1f;
-    public eTruck2 truck;
+    public eTruck truck;
     public float deadWaitSecond = 4.0f;
 
-    public enum eTruck2
+    public enum eTruck
     {
         iceCreamTruck,
         DumpTruck,
@@ -62,14 +62,14 @@ public class InfectedTruck : Zombie
         {
             // Dump truck smoke is told to stop looping and removed 2 seconds later, so the smoke
             // already emitted can fade out.
-            if (truck == eTruck2.DumpTruck)
+            if (truck == eTruck.DumpTruck)
             {
                 var module = fireEffect.GetComponent<ParticleSystem>().main;
                 module.loop = false;
                 System.Action action = DestroyDumpSmoke;
                 Invoke(action.Method.Name , 2f);
             }
-            else if (truck == eTruck2.iceCreamTruck)
+            else if (truck == eTruck.iceCreamTruck)
             {
                 GameObjectPool.Destroy(fireEffect);
             }
@@ -84,7 +84,7 @@ public class InfectedTruck : Zombie
         }
     }
 
-    private void SetParticleEmittion(bool enable)
+    private void SetParticleEmission(bool enable)
     {
         foreach (var particle in particles)
         {
@@ -107,7 +107,7 @@ public class InfectedTruck : Zombie
         }
 
         var way = truckWay.gameObject;
-        SetParticleEmittion(true);
+        SetParticleEmission(true);
         GameSceneSound.Instance.PlaySound(EGameSceneSound.TruckRush, true);
 
         // Children are the route points in order, so a route with n points gives n-1 legs; fewer
@@ -143,8 +143,8 @@ public class InfectedTruck : Zombie
             // Each leg takes distance over speed, e.g. 10 units at speed 5 lasts 2 seconds, or 1
             // second on the doubled last leg.
             var moveTime = distanceVector.magnitude / moveSpeed;
-            var trasformData = TransformData<Vector3>.Init(currentTransform.position, nextTransform.position, moveTime, _tm);
-            this.PlayAnimation(moveWorldFunc, trasformData);
+            var transformData = TransformData<Vector3>.Init(currentTransform.position, nextTransform.position, moveTime, _tm);
+            this.PlayAnimation(moveWorldFunc, transformData);
             var accumTime = 0f;
             // Waits on scaled time so slow or paused TimeScale keeps the wait in step with the
             // move animation.
@@ -155,7 +155,7 @@ public class InfectedTruck : Zombie
             }
         }
 
-        SetParticleEmittion(false);
+        SetParticleEmission(false);
 
         var dataInfo = new Dictionary<string, Zombie>();
         dataInfo.Add("Zombie", GetComponent<Zombie>());
@@ -200,10 +200,10 @@ public class InfectedTruck : Zombie
     {
         switch (truck)
         {
-            case eTruck2.iceCreamTruck:
+            case eTruck.iceCreamTruck:
                 fireEffect = SceneSingleton<EffectManager>.Instance.InfectedTruckSmokeEffect(transform);
                 break;
-            case eTruck2.DumpTruck:
+            case eTruck.DumpTruck:
                 fireEffect = SceneSingleton<EffectManager>.Instance.InfectedDumpTruckSmokeEffect(transform.position);
                 break;
             default:
@@ -220,7 +220,7 @@ public class InfectedTruck : Zombie
         System.Func<IEnumerator> zombieRoadMoveFunc = ZombieRoadMoveCoroutine;
         StopCoroutine(zombieRoadMoveFunc.Method.Name);
         StopCoroutine(moveWorldFunc.Method.Name);
-        SetParticleEmittion(false);
+        SetParticleEmission(false);
         GameSceneSound.Instance.StopSound(EGameSceneSound.TruckRush);
         System.Func<IEnumerator> checkTruckKillFunc = CheckTruckKillCoroutine;
         StartCoroutine(checkTruckKillFunc.Method.Name);

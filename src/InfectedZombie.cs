@@ -191,7 +191,7 @@ public class InfectedZombie : Zombie
         StartCoroutine(moveCoroutine.Method.Name);
     }
 
-    void SetParticleEmittion(bool enable)
+    void SetParticleEmission(bool enable)
     {
         foreach (var particle in particles)
         {
@@ -219,9 +219,9 @@ public class InfectedZombie : Zombie
             yield break;
         }
 
-        Func<IEnumerator, object> moveWayCortine = MoveWayCoroutine;
+        Func<object, IEnumerator> moveWayCoroutine = MoveWayCoroutine;
         // Waits for the whole path, and the wall hit for a truck, before this coroutine ends.
-        yield return StartCoroutine(moveWayCortine.Method.Name, moveWay);
+        yield return StartCoroutine(moveWayCoroutine.Method.Name, moveWay);
     }
 
 
@@ -247,7 +247,7 @@ public class InfectedZombie : Zombie
 
         if (isTruck)
         {
-            SetParticleEmittion(true);
+            SetParticleEmission(true);
         }
         if (isTruck)
         {
@@ -285,8 +285,8 @@ public class InfectedZombie : Zombie
 
             float moveTime = distanceVector.magnitude / moveSpeed;
 
-            var trasformData = TransformData<Vector3>.Init(currentTransform.position, nextTransform.position, moveTime, _tm);
-            tb.PlayAnimation<Vector3>(tb.moveWorldFunc, trasformData);
+            var transformData = TransformData<Vector3>.Init(currentTransform.position, nextTransform.position, moveTime, _tm);
+            tb.PlayAnimation<Vector3>(tb.moveWorldFunc, transformData);
 
             float accumTime = 0f;
             // Waits out the segment using the zombie's TimeScale, so slowed time stretches the
@@ -300,7 +300,7 @@ public class InfectedZombie : Zombie
 
         if (isTruck)
         {
-            SetParticleEmittion(false);
+            SetParticleEmission(false);
             Func<IEnumerator> throwDamageFunc = ThrowDamageToWall;
             yield return StartCoroutine(throwDamageFunc.Method.Name);
         }
@@ -418,7 +418,7 @@ public class InfectedZombie : Zombie
         status = EZombieStatus.Killed;
 
         Func<IEnumerator> moveFunc = MoveCoroutine;
-        Func<IEnumerator, object> moveWayFunc = MoveWayCoroutine;
+        Func<object, IEnumerator> moveWayFunc = MoveWayCoroutine;
         // Stopping the movement coroutines ends the path walk, leaving the exploder where it died.
         StopCoroutine(moveFunc.Method.Name);
         StopCoroutine(moveWayFunc.Method.Name);
@@ -485,7 +485,7 @@ public class InfectedZombie : Zombie
     public void Dead()
     {
         Func<IEnumerator> moveFunc = MoveCoroutine;
-        Func<IEnumerator, object> moveWayFunc = MoveWayCoroutine;
+        Func<object, IEnumerator> moveWayFunc = MoveWayCoroutine;
         Func<IEnumerator> throwDamageCoroutine = ThrowDamageToWall;
         StopCoroutine(moveFunc.Method.Name);
         StopCoroutine(moveWayFunc.Method.Name);
@@ -493,7 +493,7 @@ public class InfectedZombie : Zombie
         StopCoroutine(throwDamageCoroutine.Method.Name);
         if (isTruck)
         {
-            SetParticleEmittion(false);
+            SetParticleEmission(false);
         }
         GameSceneSound.Instance.StopSound(isTruck ? EGameSceneSound.TruckRush : EGameSceneSound.ExploderWalk);
     }

@@ -8,8 +8,8 @@ public class ZombieMoveData {
 	// Zombie
 	public Zombie zombie;
 
-	// transofirm data
-	public TransformData<Vector3> trasformData;
+	// transform data
+	public TransformData<Vector3> transformData;
 
 	// Use this for initialization
 	public ZombieMoveData () {

@@ -34,7 +34,7 @@ public class VersionTests : ZombieTest
         Assert.False(early.gameObject.activeSelf);
 
         var truck = Spawn<InfectedTruck>(prefab, Data(5, 100, 2, "easeout"));
-        truck.truck = InfectedTruck.eTruck2.DumpTruck;
+        truck.truck = InfectedTruck.eTruck.DumpTruck;
         truck.MoveIn();
         Host.Run(3f);
         Assert.InRange(truck.transform.position.z, 17f, 18f);
