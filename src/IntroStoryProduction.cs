@@ -14,7 +14,7 @@ public class IntroStoryProduction : MonoBehaviour
     GameObject[] zombies = null;
     GameObject[] cars = null;
     GameObject[] rocks = null;
-    Vector3 roadSpon = Vector3.zero;
+    Vector3 roadSpawn = Vector3.zero;
     float ObjectDeadZone = 0.0f;
     public float mapMoveSpeed = 0.05f;
 
@@ -49,7 +49,7 @@ public class IntroStoryProduction : MonoBehaviour
 
         // The first road child is the respawn point and the last one's z is the cutoff, so child
         // order in the hierarchy matters.
-        roadSpon = roads[0].transform.position;
+        roadSpawn = roads[0].transform.position;
         ObjectDeadZone = roads[roads.Length - 1].transform.position.z;
 
         StartCoroutine("ObjectCreate");
@@ -76,7 +76,7 @@ public class IntroStoryProduction : MonoBehaviour
             {
                 // Snaps back to the first road's start position, which keeps the strip looping as
                 // long as the road pieces are laid end to end.
-                roads[i].transform.position = roadSpon;
+                roads[i].transform.position = roadSpawn;
             }
         }
     }
@@ -90,7 +90,7 @@ public class IntroStoryProduction : MonoBehaviour
             {
                 // Loops back to the road's respawn z, as the road pieces do, with a new x and turn.
                 Vector3 p = moveObject[i].transform.position;
-                moveObject[i].transform.position = new Vector3(p.x, p.y, roadSpon.z);
+                moveObject[i].transform.position = new Vector3(p.x, p.y, roadSpawn.z);
                 RandomPosNRotate(moveObject[i]);
             }
         }
